@@ -1,0 +1,14 @@
+using System.Drawing.Imaging;
+
+namespace SmartCamera
+{
+    /// <summary>
+    /// Holds no state or behaviour.
+    /// </summary>
+    public class PcCamera
+    {
+        public PcCamera()
+        {
+        }
+    }
+}
