@@ -340,14 +340,78 @@ namespace SmartCamera
             }
         }
 
+        /// <summary>
+        /// The name is one of this class's parameter properties, e.g. "gamma" or "width"; the value is
+        /// converted through ToString to that parameter's type, so parse failures surface as
+        /// SmartCameraException.
+        /// </summary>
         public bool setCameraParameter(string name, object parameter)
         {
-            throw new SmartCameraException(new NotImplementedException());
+            if (string.IsNullOrEmpty(name)) return false;
+            try
+            {
+                object para = parameters(name);
+
+                if (para is IFloatParameter)
+                {
+                    return ((IFloatParameter)para).SetValue(double.Parse(parameter.ToString()));
+                }
+                else if (para is IIntegerParameter)
+                {
+                    return ((IIntegerParameter)para).SetValue(long.Parse(parameter.ToString()));
+                }
+                else if (para is IEnumParameter)
+                {
+                    return ((IEnumParameter)para).SetValue(parameter.ToString());
+                }
+                else if (para is IBooleanParameter)
+                {
+                    return ((IBooleanParameter)para).SetValue(bool.Parse(parameter.ToString()));
+                }
+
+                return false;
+            }
+            catch (Exception e)
+            {
+                throw new SmartCameraException(e);
+            }
         }
 
+        /// <summary>
+        /// Calls the parameter's GetValue by reflection, so the returned object's type follows the
+        /// parameter kind.
+        /// </summary>
         public object getCameraParameter(string name)
         {
-            throw new SmartCameraException(new NotImplementedException());
+            if (string.IsNullOrEmpty(name)) return null;
+            try
+            {
+                object para = parameters(name);
+
+                if (para == null) return null;
+                return para.GetType().GetMethod("GetValue").Invoke(para, null);
+            }
+            catch (Exception e)
+            {
+                throw new SmartCameraException(e);
+            }
+        }
+
+        /// <summary>
+        /// Maps the name of one of this class's parameter properties to the parameter; null for any
+        /// other name.
+        /// </summary>
+        private object parameters(string name)
+        {
+            var property = typeof(MindVisCamera).GetProperty(name);
+            if (property == null) return null;
+
+            Type type = property.PropertyType;
+            if (type == typeof(IFloatParameter) || type == typeof(IIntegerParameter) || type == typeof(IEnumParameter) || type == typeof(IBooleanParameter))
+            {
+                return property.GetValue(this, null);
+            }
+            return null;
         }
 
         /// <summary>
