@@ -342,18 +342,72 @@ namespace SmartCamera
             return null;
         }
         /// <summary>
+        /// Looks a parameter up by its node name, then by a ParametrizeNameSet property name; null when
+        /// neither finds one.
+        /// </summary>
+        private IParameter findParameter(string name)
+        {
+            return camera.ParameterCollection[name] ?? camera.ParameterCollection[parameters(name)];
+        }
+        /// <summary>
         /// 设置参数
         /// </summary>
+        /// <remarks>
+        /// Looks the node up by its device name first, then by a ParametrizeNameSet property name;
+        /// the value is converted through ToString, so parse failures surface as SmartCameraException.
+        /// </remarks>
         public bool setCameraParameter(string name, object parameter)
         {
-            return false;
+            if (string.IsNullOrEmpty(name)) { return false; }
+            if (camera == null) { return false; }
+            try
+            {
+                IParameter para = findParameter(name);
+
+                if (para is ThridLibray.IFloatParameter)
+                {
+                    return ((ThridLibray.IFloatParameter)para).SetValue(double.Parse(parameter.ToString()));
+                }
+                else if (para is IIntegraParameter)
+                {
+                    return ((IIntegraParameter)para).SetValue(long.Parse(parameter.ToString()));
+                }
+                else if (para is ThridLibray.IBooleanParameter)
+                {
+                    return ((ThridLibray.IBooleanParameter)para).SetValue(bool.Parse(parameter.ToString()));
+                }
+                else if (para is ThridLibray.IEnumParameter)
+                {
+                    return ((ThridLibray.IEnumParameter)para).SetValue(parameter.ToString());
+                }
+                return false;
+            }
+            catch(Exception ex)
+            {
+                throw new SmartCameraException(ex);
+            }
         }
         /// <summary>
         /// 获取参数
         /// </summary>
+        /// <remarks>
+        /// Calls GetValue by reflection, so the returned object's type follows the parameter kind.
+        /// </remarks>
         public object getCameraParameter(string name)
         {
-            return null;
+            if (string.IsNullOrEmpty(name)) { return null; }
+            if (camera == null) { return null; }
+            try
+            {
+                IParameter para = findParameter(name);
+
+                if (para == null) { return null; }
+                return para.GetType().GetMethod("GetValue").Invoke(para, null);
+            }
+            catch(Exception ex)
+            {
+                throw new SmartCameraException(ex);
+            }
         }
         /// <summary>
         /// 获取相机信息
