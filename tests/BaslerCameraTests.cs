@@ -1,6 +1,5 @@
 using CameraEmulation;
 using System;
-using System.Drawing;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -8,34 +7,18 @@ using Xunit;
 
 namespace SmartCamera.Tests
 {
-    public class BaslerCameraTests
+    public class BaslerCameraTests : CameraJobTests<BaslerCamera>
     {
-        private static BaslerCamera Open(out string name)
-        {
-            name = Devices.Plug("Basler")[0];
-            var camera = new BaslerCamera(name);
-            Assert.True(camera.open());
-            return camera;
-        }
+        protected override string Vendor => "Basler";
+
+        protected override BaslerCamera Create(string name) => new BaslerCamera(name);
 
         [Fact]
-        public void OpenHoldsTheDeviceUntilClose()
-        {
-            using (BaslerCamera camera = Open(out string name))
-            using (var second = new BaslerCamera(name))
-            {
-                Assert.True(camera.isOpen);
-                Assert.False(second.open());
-                Assert.True(camera.close());
-                Assert.False(camera.isOpen);
-                Assert.True(second.open());
-            }
-        }
+        public void SingleZeroAfterStartDeliversOneFrameThroughTheEvent() => AssertSingleZeroDeliversOneFrame();
 
         [Fact]
         public void CallsWithoutAnOpenDeviceDoNothing()
         {
-            Devices.Plug("Basler");
             using (var unknown = new BaslerCamera("no-such-camera"))
             using (BaslerCamera closed = Open(out _))
             {
@@ -48,65 +31,6 @@ namespace SmartCamera.Tests
                 Assert.False(closed.start());
                 Assert.False(closed.stop());
                 Assert.Null(closed.single());
-            }
-        }
-
-        [Fact]
-        public void SingleGrabsAFrameOfTheSetSize()
-        {
-            using (BaslerCamera camera = Open(out _))
-            {
-                Assert.True(camera.width.SetValue(640));
-                Assert.True(camera.height.SetValue(480));
-                Bitmap frame = camera.single(1000);
-                Assert.Equal(new Size(640, 480), frame.Size);
-                Assert.Same(frame, camera.bitmap);
-            }
-        }
-
-        [Fact]
-        public void SingleSwitchesATriggerLeftOnToFreeRunning()
-        {
-            using (BaslerCamera camera = Open(out _))
-            {
-                Assert.True(camera.trigger.SetValue("On"));
-                Assert.NotNull(camera.single(1000));
-                Assert.Equal("Off", camera.trigger.GetValue());
-            }
-        }
-
-        [Fact]
-        public void StartDeliversFramesUntilStop()
-        {
-            using (BaslerCamera camera = Open(out _))
-            {
-                int frames = 0;
-                camera.onImageGrabbed += (s, e) => Interlocked.Increment(ref frames);
-                Assert.True(camera.start());
-                Assert.True(Devices.WaitFor(() => frames >= 3));
-                Assert.True(camera.isGrabbing);
-                Assert.True(camera.stop());
-                Assert.False(camera.isGrabbing);
-                int stopped = frames;
-                Thread.Sleep(200);
-                Assert.Equal(stopped, frames);
-                Assert.Equal(1280, camera.bitmap.Width);
-            }
-        }
-
-        [Fact]
-        public void SingleZeroAfterStartDeliversOneFrameThroughTheEvent()
-        {
-            using (BaslerCamera camera = Open(out _))
-            {
-                int frames = 0;
-                camera.onImageGrabbed += (s, e) => Interlocked.Increment(ref frames);
-                Assert.True(camera.start());
-                int before = frames;
-                Assert.Null(camera.single(0));
-                Assert.True(Devices.WaitFor(() => frames == before + 1 && !camera.isGrabbing));
-                Thread.Sleep(200);
-                Assert.Equal(before + 1, frames);
             }
         }
 
@@ -214,21 +138,6 @@ namespace SmartCamera.Tests
         }
 
         [Fact]
-        public void UnpluggingRaisesConnectLost()
-        {
-            using (BaslerCamera camera = Open(out string name))
-            {
-                bool lost = false;
-                camera.onConnectLost += (s, e) => lost = true;
-                Assert.True(camera.start());
-                EmulatedDevices.Unplug(name);
-                Assert.True(lost);
-                Assert.False(camera.isGrabbing);
-                Assert.DoesNotContain(name, SmartDevice.GetCameraNames());
-            }
-        }
-
-        [Fact]
         public void PylonFailureComesOutAsSmartCameraException()
         {
             using (BaslerCamera camera = Open(out string name))
@@ -239,21 +148,6 @@ namespace SmartCamera.Tests
                 Assert.Contains("removed", e.Message);
                 Assert.IsType<InvalidOperationException>(e.GetBaseException());
                 Assert.StartsWith("SmartCameraException caught:\n\n" + e.Message + "\n", e.ToString());
-            }
-        }
-
-        [Fact]
-        public void DisposeStopsClosesAndReleasesTheDevice()
-        {
-            BaslerCamera camera = Open(out string name);
-            Assert.True(camera.start());
-            camera.Dispose();
-            Assert.False(camera.isOpen);
-            Assert.False(camera.isGrabbing);
-            Assert.Null(camera.single());
-            using (var next = new BaslerCamera(name))
-            {
-                Assert.True(next.open());
             }
         }
     }

@@ -1,97 +1,31 @@
-using CameraEmulation;
-using System.Drawing;
-using System.Drawing.Imaging;
-using System.Threading;
 using Xunit;
 
 namespace SmartCamera.Tests
 {
-    public class DahuaCameraTests
+    public class DahuaCameraTests : CameraJobTests<DahuaCamera>
     {
-        private static DahuaCamera Open(out string name)
-        {
-            name = Devices.Plug("Dahua")[0];
-            var camera = new DahuaCamera(name);
-            Assert.True(camera.open());
-            return camera;
-        }
+        protected override string Vendor => "Dahua";
+
+        protected override DahuaCamera Create(string name) => new DahuaCamera(name);
 
         [Fact]
-        public void OpenHoldsTheDeviceUntilClose()
+        public void SingleZeroAfterStartDeliversOneFrameThroughTheEvent() => AssertSingleZeroDeliversOneFrame();
+
+        [Fact]
+        public void CallsWithoutAnOpenDeviceDoNothing()
         {
-            using (DahuaCamera camera = Open(out string name))
-            using (var second = new DahuaCamera(name))
             using (var unknown = new DahuaCamera("no-such-camera"))
+            using (DahuaCamera closed = Open(out _))
             {
-                Assert.True(camera.isOpen);
-                Assert.False(second.open());
                 Assert.False(unknown.open());
+                Assert.Null(unknown.width);
+                Assert.False(unknown.setCameraParameter("Width", 64));
                 Assert.Null(unknown.getCameraParameter("Width"));
-                Assert.True(camera.close());
-                Assert.False(camera.isOpen);
-                Assert.False(camera.start());
-                Assert.Null(camera.single());
-                Assert.True(second.open());
-            }
-        }
-
-        [Fact]
-        public void SingleGrabsAFrameOfTheSetSize()
-        {
-            using (DahuaCamera camera = Open(out _))
-            {
-                Assert.True(camera.width.SetValue(640));
-                Assert.True(camera.height.SetValue(480));
-                Bitmap frame = camera.single(1000);
-                Assert.Equal(new Size(640, 480), frame.Size);
-                Assert.Same(frame, camera.bitmap);
-                Assert.False(camera.isGrabbing);
-            }
-        }
-
-        [Fact]
-        public void SingleSwitchesATriggerLeftOnToFreeRunning()
-        {
-            using (DahuaCamera camera = Open(out _))
-            {
-                Assert.True(camera.trigger.SetValue("On"));
-                Assert.NotNull(camera.single(1000));
-                Assert.Equal("Off", camera.trigger.GetValue());
-            }
-        }
-
-        [Fact]
-        public void StartDeliversFramesUntilStop()
-        {
-            using (DahuaCamera camera = Open(out _))
-            {
-                int frames = 0;
-                camera.onImageGrabbed += (s, e) => Interlocked.Increment(ref frames);
-                Assert.True(camera.start());
-                Assert.True(Devices.WaitFor(() => frames >= 3));
-                Assert.True(camera.isGrabbing);
-                Assert.True(camera.stop());
-                Assert.False(camera.isGrabbing);
-                int stopped = frames;
-                Thread.Sleep(200);
-                Assert.Equal(stopped, frames);
-                Assert.Equal(PixelFormat.Format8bppIndexed, camera.bitmap.PixelFormat);
-            }
-        }
-
-        [Fact]
-        public void SingleZeroAfterStartDeliversOneFrameThroughTheEvent()
-        {
-            using (DahuaCamera camera = Open(out _))
-            {
-                int frames = 0;
-                camera.onImageGrabbed += (s, e) => Interlocked.Increment(ref frames);
-                Assert.True(camera.start());
-                int before = frames;
-                Assert.Null(camera.single(0));
-                Assert.True(Devices.WaitFor(() => frames == before + 1 && !camera.isGrabbing));
-                Thread.Sleep(200);
-                Assert.Equal(before + 1, frames);
+                Assert.Null(unknown.getCameraInfo("Key"));
+                Assert.True(closed.close());
+                Assert.False(closed.start());
+                Assert.False(closed.stop());
+                Assert.Null(closed.single());
             }
         }
 
@@ -147,35 +81,6 @@ namespace SmartCamera.Tests
                 Assert.Equal(Devices.Device(name).FriendlyName, camera.getCameraInfo("FriendlyName"));
                 Assert.Equal("Dahua", camera.getCameraInfo("Vendor"));
                 Assert.Null(camera.getCameraInfo("Colour"));
-            }
-        }
-
-        [Fact]
-        public void UnpluggingRaisesConnectLost()
-        {
-            using (DahuaCamera camera = Open(out string name))
-            {
-                bool lost = false;
-                camera.onConnectLost += (s, e) => lost = true;
-                Assert.True(camera.start());
-                EmulatedDevices.Unplug(name);
-                Assert.True(lost);
-                Assert.False(camera.isGrabbing);
-                Assert.Throws<SmartCameraException>(() => camera.setCameraParameter("Width", 64));
-            }
-        }
-
-        [Fact]
-        public void DisposeStopsClosesAndReleasesTheDevice()
-        {
-            DahuaCamera camera = Open(out string name);
-            Assert.True(camera.start());
-            camera.Dispose();
-            Assert.False(camera.isOpen);
-            Assert.False(camera.isGrabbing);
-            using (var next = new DahuaCamera(name))
-            {
-                Assert.True(next.open());
             }
         }
     }

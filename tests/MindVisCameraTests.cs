@@ -1,82 +1,15 @@
 using CameraEmulation;
-using System.Drawing;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
 namespace SmartCamera.Tests
 {
-    public class MindVisCameraTests
+    public class MindVisCameraTests : CameraJobTests<MindVisCamera>
     {
-        private static MindVisCamera Open(out string name)
-        {
-            name = Devices.Plug("MindVision")[0];
-            var camera = new MindVisCamera(name);
-            Assert.True(camera.open());
-            return camera;
-        }
+        protected override string Vendor => "MindVision";
 
-        [Fact]
-        public void OpenHoldsTheDeviceUntilClose()
-        {
-            using (MindVisCamera camera = Open(out string name))
-            using (var second = new MindVisCamera(name))
-            using (var unknown = new MindVisCamera("no-such-camera"))
-            {
-                Assert.True(camera.isOpen);
-                Assert.False(second.open());
-                Assert.False(unknown.open());
-                Assert.True(camera.close());
-                Assert.False(camera.isOpen);
-                Assert.True(camera.close());
-                Assert.True(second.open());
-            }
-        }
-
-        [Fact]
-        public void SingleGrabsAFrameOfTheSetSize()
-        {
-            using (MindVisCamera camera = Open(out _))
-            {
-                Assert.True(camera.width.SetValue(640));
-                Assert.True(camera.height.SetValue(480));
-                Bitmap frame = camera.single(1000);
-                Assert.Equal(new Size(640, 480), frame.Size);
-                Assert.Same(frame, camera.bitmap);
-            }
-        }
-
-        [Fact]
-        public void SingleSwitchesATriggerSetOnToContinuous()
-        {
-            using (MindVisCamera camera = Open(out _))
-            {
-                Assert.True(camera.trigger.SetValue("On"));
-                Assert.Equal("On", camera.trigger.GetValue());
-                Assert.NotNull(camera.single(1000));
-                Assert.Equal("Off", camera.trigger.GetValue());
-            }
-        }
-
-        [Fact]
-        public void StartDeliversFramesUntilStop()
-        {
-            using (MindVisCamera camera = Open(out _))
-            {
-                int frames = 0;
-                camera.onImageGrabbed += (s, e) => Interlocked.Increment(ref frames);
-                Assert.True(camera.start());
-                Assert.True(camera.isGrabbing);
-                Assert.True(Devices.WaitFor(() => frames >= 3));
-                Assert.True(camera.stop());
-                Assert.False(camera.isGrabbing);
-                int stopped = frames;
-                Thread.Sleep(200);
-                Assert.Equal(stopped, frames);
-                Assert.Equal(1024, camera.bitmap.Height);
-            }
-        }
+        protected override MindVisCamera Create(string name) => new MindVisCamera(name);
 
         [Fact]
         public void TypedParametersConvertTheSdksUnits()
@@ -161,35 +94,6 @@ namespace SmartCamera.Tests
                 Form page = Application.OpenForms.Cast<Form>().Single(f => f.Text == name);
                 Assert.True(page.Visible);
                 Assert.Contains("ExposureTime = 12000", Ui.Find<ListBox>(page).Items.Cast<string>());
-            }
-        }
-
-        [Fact]
-        public void UnpluggingRaisesConnectLost()
-        {
-            using (MindVisCamera camera = Open(out string name))
-            {
-                bool lost = false;
-                camera.onConnectLost += (s, e) => lost = true;
-                Assert.True(camera.start());
-                EmulatedDevices.Unplug(name);
-                Assert.True(lost);
-                Assert.False(camera.isOpen);
-                Assert.False(camera.isGrabbing);
-                Assert.False(camera.start());
-            }
-        }
-
-        [Fact]
-        public void DisposeStopsAndReleasesTheDevice()
-        {
-            MindVisCamera camera = Open(out string name);
-            Assert.True(camera.start());
-            camera.Dispose();
-            Assert.Null(camera.single());
-            using (var next = new MindVisCamera(name))
-            {
-                Assert.True(next.open());
             }
         }
     }
