@@ -237,7 +237,7 @@ namespace CameraEmulation
                 for (int y = 0; y < height; y++)
                     for (int x = 0; x < width; x++)
                         pixels[y * width + x] = levels[(x + left + y + top + number * 8) & 0xFF];
-                return new Frame(width, height, number, pixels);
+                return new Frame(width, height, pixels);
             }
         }
 
@@ -257,14 +257,12 @@ namespace CameraEmulation
     {
         public int Width { get; }
         public int Height { get; }
-        public long Number { get; }
         public byte[] Pixels { get; }
 
-        public Frame(int width, int height, long number, byte[] pixels)
+        public Frame(int width, int height, byte[] pixels)
         {
             Width = width;
             Height = height;
-            Number = number;
             Pixels = pixels;
         }
 

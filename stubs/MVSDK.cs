@@ -362,7 +362,7 @@ namespace MVSDK
             if (pFrInfo.uiMediaType != MediaMono8) return Invalid;
             var pixels = new byte[pFrInfo.iWidth * pFrInfo.iHeight];
             Marshal.Copy(pbyIn, pixels, 0, pixels.Length);
-            new Frame(pFrInfo.iWidth, pFrInfo.iHeight, 0, pixels).CopyBgr(pbyOut, pFrInfo.iWidth * 3);
+            new Frame(pFrInfo.iWidth, pFrInfo.iHeight, pixels).CopyBgr(pbyOut, pFrInfo.iWidth * 3);
             pFrInfo.uiMediaType = MediaBgr24;
             pFrInfo.uBytes = (uint)(pixels.Length * 3);
             return Success;
