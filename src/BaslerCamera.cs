@@ -215,10 +215,8 @@ namespace SmartCamera
                 if (!camera.Open(2000, TimeoutHandling.Return)) return false; ;
 
                 //初始化相机
-                camera.ConnectionLost += delegate (object sender, EventArgs e)
-                {
-                    onConnectLost(sender, e);
-                };
+                camera.ConnectionLost -= ConnectionLost;
+                camera.ConnectionLost += ConnectionLost;
 
                 // The selector must be set before TriggerMode, because TriggerMode applies to
                 // whichever trigger the selector points at; both frame start and acquisition start
@@ -269,17 +267,15 @@ namespace SmartCamera
             if (!camera.IsOpen) return false;
             try
             {
-                // The handler is attached only when not already grabbing, so restarting a running
-                // grab does not subscribe ImageGrabbed twice.
+                // The handler is detached before it is attached, so a grab restarted after single
+                // or a running start does not subscribe ImageGrabbed twice.
                 if (camera.StreamGrabber.IsGrabbing)
                 {
                     //先暂停采集
                     camera.StreamGrabber.Stop();
                 }
-                else
-                {
-                    camera.StreamGrabber.ImageGrabbed += ImageGrabbed;
-                }
+                camera.StreamGrabber.ImageGrabbed -= ImageGrabbed;
+                camera.StreamGrabber.ImageGrabbed += ImageGrabbed;
                 //开始采集
                 camera.StreamGrabber.Start(GrabStrategy.LatestImages, GrabLoop.ProvidedByStreamGrabber);
             }
@@ -338,9 +334,11 @@ namespace SmartCamera
                 {
                     // Throws on timeout rather than returning an empty result, which surfaces as
                     // SmartCameraException.
-                    var result = camera.StreamGrabber.GrabOne(timeOut, TimeoutHandling.ThrowException);
-                    if (!convertGrabResult(result)) return null;
-                    return bitmap;
+                    using (var result = camera.StreamGrabber.GrabOne(timeOut, TimeoutHandling.ThrowException))
+                    {
+                        if (!convertGrabResult(result)) return null;
+                        return bitmap;
+                    }
                 }
                 else
                 {
@@ -562,7 +560,10 @@ namespace SmartCamera
             if(isBackground)
                 frmForm.Show();
             else
+            {
                 frmForm.ShowDialog();
+                frmForm.Dispose();
+            }
         }
 
         /// <summary>
@@ -744,12 +745,20 @@ namespace SmartCamera
             try
             {
                 if (convertGrabResult(result))
-                    onImageGrabbed(this, new EventArgs());
+                    onImageGrabbed?.Invoke(this, new EventArgs());
             }
             catch (Exception ee)
             {
                 throw new SmartCameraException(ee);
             }
+        }
+
+        /// <summary>
+        /// 相机连接断开回调
+        /// </summary>
+        private void ConnectionLost(Object sender, EventArgs e)
+        {
+            onConnectLost?.Invoke(sender, e);
         }
         #endregion
 

@@ -148,16 +148,10 @@ namespace SmartCamera
                     // SDK exceptions come out as SmartCameraException.
                     if (!camera.Open()) { return false; }
                 }
-                // A new handler is added on every call, so calling open() repeatedly makes
-                // onConnectLost fire once per call.
-                camera.ConnectionLost += (sender,e) =>
-                {
-                    EventHandler handler = onConnectLost;
-                    if (handler != null)
-                    {
-                        handler.Invoke(sender, e);
-                    }
-                };
+                // The handler is detached before it is attached, so calling open() repeatedly
+                // still makes onConnectLost fire once.
+                camera.ConnectionLost -= ConnectionLost;
+                camera.ConnectionLost += ConnectionLost;
                 // Trigger mode is per selector, so it is turned off for acquisition start and then
                 // frame start, leaving the camera free-running after open.
                 camera.ParameterCollection[ParametrizeNameSet.TriggerSelector].SetValue(TriggerSelectorEnum.AcquisitionStart);
@@ -213,16 +207,14 @@ namespace SmartCamera
             if (!camera.IsOpen) { return false; }
             try
             {
-                // When already grabbing, the handler is already attached; only stopping and
-                // restarting avoids adding ImageGrabbed twice.
+                // The handler is detached before it is attached, so a grab restarted after
+                // single() or a running start() gets ImageGrabbed once.
                 if (camera.IsGrabbing)
                 {
                     camera.StreamGrabber.Stop();
                 }
-                else
-                {
-                    camera.StreamGrabber.ImageGrabbed += ImageGrabbed;
-                }
+                camera.StreamGrabber.ImageGrabbed -= ImageGrabbed;
+                camera.StreamGrabber.ImageGrabbed += ImageGrabbed;
                 camera.ParameterCollection[ParametrizeNameSet.AcquisitionMode].SetValue(AcquisitionModeEnum.Continuous);
                 // LatestImages with the grabber's own loop delivers frames on the SDK thread
                 // through ImageGrabbed.
@@ -467,6 +459,17 @@ namespace SmartCamera
             }
         }
 
+        /// <summary>
+        /// 相机连接断开回调
+        /// </summary>
+        private void ConnectionLost(object sender, EventArgs e)
+        {
+            EventHandler handler = onConnectLost;
+            if (handler != null)
+            {
+                handler.Invoke(sender, e);
+            }
+        }
         #endregion
         #region 注销类
         /// <summary>

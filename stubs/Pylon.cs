@@ -351,7 +351,7 @@ namespace Basler.Pylon
     #endregion
 
     #region grabbing
-    public interface IGrabResult
+    public interface IGrabResult : IDisposable
     {
         bool GrabSucceeded { get; }
         bool IsValid { get; }
@@ -372,6 +372,11 @@ namespace Basler.Pylon
         public bool IsValid => true;
         public int Width => Frame.Width;
         public int Height => Frame.Height;
+
+        /// <summary>A computed frame holds no stream buffer, so there is nothing to give back.</summary>
+        public void Dispose()
+        {
+        }
     }
 
     public sealed class ImageGrabbedEventArgs : EventArgs

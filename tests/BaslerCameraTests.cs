@@ -1,5 +1,7 @@
 using CameraEmulation;
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -134,6 +136,31 @@ namespace SmartCamera.Tests
                 {
                     form.Close();
                 }
+            }
+        }
+
+        [Fact]
+        public void GrabbingAndUnpluggingNeedNoSubscribers()
+        {
+            // The stand-in traces what a frame handler throws on its grab thread.
+            var traced = new StringWriter();
+            var listener = new TextWriterTraceListener(traced);
+            Trace.Listeners.Add(listener);
+            try
+            {
+                using (BaslerCamera camera = Open(out string name))
+                {
+                    Assert.True(camera.start());
+                    Assert.True(Devices.WaitFor(() => camera.bitmap != null));
+                    Assert.True(camera.stop());
+                    listener.Flush();
+                    Assert.DoesNotContain("threw", traced.ToString());
+                    Assert.Null(Record.Exception(() => EmulatedDevices.Unplug(name)));
+                }
+            }
+            finally
+            {
+                Trace.Listeners.Remove(listener);
             }
         }
 

@@ -1,4 +1,5 @@
 using CameraEmulation;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Threading;
 using Xunit;
@@ -77,6 +78,29 @@ namespace SmartCamera.Tests
                 int stopped = frames;
                 Thread.Sleep(200);
                 Assert.Equal(stopped, frames);
+            }
+        }
+
+        [Fact]
+        public void StartAfterSingleDeliversEachFrameOnce()
+        {
+            using (T camera = Open(out _))
+            {
+                // Consecutive frames differ in their first pixel, so a frame delivered twice shows.
+                var firstPixels = new List<Color>();
+                camera.onImageGrabbed += (s, e) => { lock (firstPixels) firstPixels.Add(camera.bitmap.GetPixel(0, 0)); };
+                Assert.True(camera.start());
+                Assert.NotNull(camera.single(1000));
+                Assert.True(camera.start());
+                Assert.True(Devices.WaitFor(() => firstPixels.Count >= 4));
+                Assert.True(camera.stop());
+                for (int i = 1; i < firstPixels.Count; i++) Assert.NotEqual(firstPixels[i - 1], firstPixels[i]);
+
+                // start() while the one-frame grab of single(0) still runs.
+                camera.single(0);
+                int before = firstPixels.Count;
+                Assert.True(camera.start());
+                Assert.True(Devices.WaitFor(() => firstPixels.Count >= before + 3));
             }
         }
 
