@@ -22,6 +22,7 @@ namespace SmartCamera
         MVSDK.CAMERA_SNAP_PROC grabbedCallback;
         MVSDK.CAMERA_CONNECTION_STATUS_CALLBACK connectCallback;
         private System.Drawing.Bitmap _bitmap = null;
+        private FrmCameraSetting settingform;
         private bool _isOpen = false;
         private bool _isGrabbing = false;
         private TriggerParameter _trig;
@@ -261,7 +262,7 @@ namespace SmartCamera
                 status = MVSDK.MvApi.CameraGetImageBuffer(camera, out pFrameHead, out pBuffer, uint.Parse(timeOut.ToString()));
                 if (status == MVSDK.CameraSdkStatus.CAMERA_STATUS_SUCCESS)
                 {
-                    // The SDK buffer is released only when conversion succeeds.
+                    // The SDK buffer is released whether or not conversion succeeds.
                     if (convertGrabResult(pFrameHead, pBuffer))
                     {
                         //释放图像数据的缓存区： Release the cache area for image data
@@ -269,6 +270,7 @@ namespace SmartCamera
 
                         return bitmap;
                     }
+                    MVSDK.MvApi.CameraReleaseImageBuffer(camera, pBuffer);
                 }
             }
 
@@ -283,24 +285,24 @@ namespace SmartCamera
         {
             MVSDK.CameraSdkStatus status;
             bool success = false;
+            IntPtr m_ConvertDataBuffer = IntPtr.Zero;
             try
             {
                 // Sized for the largest sensor at three bytes per pixel plus 1024 spare bytes,
                 // e.g. 1280 x 1024 gives 3,933,184 bytes.
-                IntPtr m_ConvertDataBuffer = Marshal.AllocHGlobal(cameraCapb.sResolutionRange.iWidthMax * cameraCapb.sResolutionRange.iHeightMax * 3 + 1024);
+                m_ConvertDataBuffer = Marshal.AllocHGlobal(cameraCapb.sResolutionRange.iWidthMax * cameraCapb.sResolutionRange.iHeightMax * 3 + 1024);
                 status = MVSDK.MvApi.CameraImageProcess(camera, buffer, m_ConvertDataBuffer, ref frameHead); //ConvertDataBuffer：The data pointer after processing
 
                 if (status == MVSDK.CameraSdkStatus.CAMERA_STATUS_SUCCESS)
                 {
                     // The Bitmap copy detaches the image from the unmanaged buffer, which is freed
-                    // right after.
+                    // in finally.
                     using (System.Drawing.Image img = MVSDK.MvApi.CSharpImageFromFrame(m_ConvertDataBuffer, ref frameHead))
                     {
                         _bitmap = new Bitmap(img);
                         success = true;
                     }
                 }
-                Marshal.FreeHGlobal(m_ConvertDataBuffer);
             }
             catch (Exception)
             {
@@ -308,6 +310,7 @@ namespace SmartCamera
             }
             finally
             {
+                Marshal.FreeHGlobal(m_ConvertDataBuffer);
                 GC.Collect();
             }
 
@@ -331,8 +334,10 @@ namespace SmartCamera
         public void showSettingDialog(bool isBackground = false)
         {
             MVSDK.CameraSdkStatus status;
-            FrmCameraSetting settingform = new FrmCameraSetting();
-            // The form is used only as a parent handle for the SDK page; it is not shown itself.
+            // The form is used only as a parent handle for the SDK page; it is not shown itself,
+            // and the one of the previous call is disposed with its page.
+            settingform?.Dispose();
+            settingform = new FrmCameraSetting();
             status = MVSDK.MvApi.CameraCreateSettingPage(camera, settingform.Handle, cameraInfo.acFriendlyName, null, (IntPtr)0, 0);
             if (status == MVSDK.CameraSdkStatus.CAMERA_STATUS_SUCCESS)
             {
@@ -468,6 +473,7 @@ namespace SmartCamera
             if(_isOpen)
                 MVSDK.MvApi.CameraUnInit(camera);
 
+            settingform?.Dispose();
             camera = -1;
         }
 
