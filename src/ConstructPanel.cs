@@ -8,16 +8,15 @@ namespace SmartCamera
     {
         /// <summary>
         /// Group names are kept in creation order, and their index is also the index of the group's
-        /// panel among pnlMain's controls; adding other controls to pnlMain through the
-        /// two-argument overloads breaks that match.
+        /// panel in featurePanel, whatever else the other overloads add to pnlMain.
         /// </summary>
         private List<string> features = new List<string>();
         private List<Panel> featurePanel = new List<Panel>();
         public ConstructPanel()
         {
             InitializeComponent();
-            // Starts at zero and grows by one header height per new group; expanded content is
-            // added only when a header is toggled.
+            // Starts at zero and grows with each panel, row or group header added; the rows of a
+            // collapsed group count only once its header expands it.
             pnlMain.Height = 0;
         }
 
@@ -26,6 +25,7 @@ namespace SmartCamera
             panel.Dock = System.Windows.Forms.DockStyle.Top;
             panel.Height = 20;
             pnlMain.Controls.Add(panel);
+            pnlMain.Height += panel.Height;
         }
 
         public void add(Control left, Control right)
@@ -42,6 +42,7 @@ namespace SmartCamera
             panel.Height = Math.Max(left.Height, right.Height);
 
             pnlMain.Controls.Add(panel);
+            pnlMain.Height += panel.Height;
         }
 
         /// <summary>
@@ -66,12 +67,16 @@ namespace SmartCamera
                 featureButton.Click += featureButton_Click;
                 featurePanel.Height = featureButton.Height;
                 pnlMain.Controls.Add(featurePanel);
+                this.featurePanel.Add(featurePanel);
                 pnlMain.Height += featurePanel.Height;
 
                 featureIndex = features.IndexOf(feature);
             }
 
-            var panel = (Panel)pnlMain.Controls[featureIndex];
+            var panel = featurePanel[featureIndex];
+            // The header was added first and rows go in front of it, so it is the last control; a
+            // group taller than its header is expanded.
+            bool expanded = panel.Height != panel.Controls[panel.Controls.Count - 1].Height;
             TableLayoutPanel tablePanel = new TableLayoutPanel();
             tablePanel.Dock = DockStyle.Top;
             tablePanel.ColumnCount = 2;
@@ -88,6 +93,11 @@ namespace SmartCamera
             // Moving the row to child index zero makes it dock below the header and rows added
             // before it.
             panel.Controls.SetChildIndex(tablePanel, 0);
+            if (expanded)
+            {
+                panel.Height += tablePanel.Height;
+                pnlMain.Height += tablePanel.Height;
+            }
         }
 
 

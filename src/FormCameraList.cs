@@ -152,7 +152,8 @@ namespace SmartCamera
 
         private void CamerasGridView_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
-            // A header double-click gives RowIndex -1, which this indexer does not accept.
+            // A header double-click gives RowIndex -1, which picks no camera.
+            if (e.RowIndex < 0) return;
             DataGridViewRow curRow = CamerasGridView.Rows[e.RowIndex];
             string vendor = curRow.Cells[2].Value.ToString();
             string camName = curRow.Cells[0].Value.ToString();

@@ -81,8 +81,12 @@ namespace SmartCamera.Tests
             using (var list = new FrmCameraList(2))
             {
                 bool openAfterFirst = false;
+                Exception headerDoubleClick = null;
                 Ui.WhenShown(f => f == list, f =>
                 {
+                    // .NET's grid raises CellDoubleClick with RowIndex -1 for a header, which Mono's never does.
+                    headerDoubleClick = Record.Exception(() => typeof(FrmCameraList).GetMethod("CamerasGridView_CellDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(list, new object[] { Ui.Find<DataGridView>(list), new DataGridViewCellEventArgs(0, -1) }));
                     Ui.AnswerMessageBox("连接相机", DialogResult.Yes);
                     DoubleClickRow(list, 0);
                     openAfterFirst = list.Visible;
@@ -91,6 +95,7 @@ namespace SmartCamera.Tests
                 });
 
                 Assert.Equal(DialogResult.OK, list.ShowDialog());
+                Assert.Null(headerDoubleClick);
                 Assert.True(openAfterFirst);
                 Assert.Null(list.Camera);
                 Assert.Equal(new[] { typeof(BaslerCamera), typeof(DahuaCamera) }, list.Cameras.Select(c => c.GetType()));
@@ -124,6 +129,23 @@ namespace SmartCamera.Tests
                 Assert.Null(list.Camera);
                 Assert.Empty(list.Cameras);
             }
+        }
+
+        [Fact]
+        public void PlainContentGrowsThePanelAndKeepsGroupsApart()
+        {
+            var panel = new ConstructPanel();
+            Control main = panel.Controls.Find("pnlMain", false).Single();
+            panel.add(new Panel());
+            Assert.Equal(20, main.Height);
+            var left = new Label { Text = "Mode" };
+            var right = new TextBox();
+            panel.add(left, right);
+            Assert.Equal(20 + Math.Max(left.Height, right.Height), main.Height);
+
+            var row = new Label { Text = "Width" };
+            panel.add(row, new NumericUpDown(), "ImageFormat");
+            Assert.Same(Ui.Find<Button>(panel, b => b.Text == "ImageFormat").Parent, row.Parent.Parent);
         }
 
         [Fact]
