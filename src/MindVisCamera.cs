@@ -263,14 +263,13 @@ namespace SmartCamera
                 if (status == MVSDK.CameraSdkStatus.CAMERA_STATUS_SUCCESS)
                 {
                     // The SDK buffer is released whether or not conversion succeeds.
-                    if (convertGrabResult(pFrameHead, pBuffer))
+                    bool converted = convertGrabResult(pFrameHead, pBuffer);
+                    //释放图像数据的缓存区： Release the cache area for image data
+                    status = MVSDK.MvApi.CameraReleaseImageBuffer(camera, pBuffer);
+                    if (converted)
                     {
-                        //释放图像数据的缓存区： Release the cache area for image data
-                        status = MVSDK.MvApi.CameraReleaseImageBuffer(camera, pBuffer);
-
                         return bitmap;
                     }
-                    MVSDK.MvApi.CameraReleaseImageBuffer(camera, pBuffer);
                 }
             }
 
