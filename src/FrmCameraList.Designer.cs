@@ -22,11 +22,11 @@ namespace SmartCamera
             this.friendName = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.vendor = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.status = new System.Windows.Forms.DataGridViewTextBoxColumn();
-            this.panel1 = new System.Windows.Forms.Panel();
-            this.button2 = new System.Windows.Forms.Button();
-            this.button1 = new System.Windows.Forms.Button();
+            this.pnlButtons = new System.Windows.Forms.Panel();
+            this.btnCancel = new System.Windows.Forms.Button();
+            this.btnConnect = new System.Windows.Forms.Button();
             ((System.ComponentModel.ISupportInitialize)(this.CamerasGridView)).BeginInit();
-            this.panel1.SuspendLayout();
+            this.pnlButtons.SuspendLayout();
             this.SuspendLayout();
             // 
             // CamerasGridView
@@ -81,35 +81,35 @@ namespace SmartCamera
             this.status.HeaderText = "状态";
             this.status.Name = "status";
             // 
-            // panel1
+            // pnlButtons
             // 
-            this.panel1.Controls.Add(this.button2);
-            this.panel1.Controls.Add(this.button1);
-            this.panel1.Dock = System.Windows.Forms.DockStyle.Bottom;
-            this.panel1.Location = new System.Drawing.Point(0, 154);
-            this.panel1.Name = "panel1";
-            this.panel1.Size = new System.Drawing.Size(708, 34);
-            this.panel1.TabIndex = 1;
+            this.pnlButtons.Controls.Add(this.btnCancel);
+            this.pnlButtons.Controls.Add(this.btnConnect);
+            this.pnlButtons.Dock = System.Windows.Forms.DockStyle.Bottom;
+            this.pnlButtons.Location = new System.Drawing.Point(0, 154);
+            this.pnlButtons.Name = "pnlButtons";
+            this.pnlButtons.Size = new System.Drawing.Size(708, 34);
+            this.pnlButtons.TabIndex = 1;
             // 
-            // button2
+            // btnCancel
             // 
-            this.button2.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.button2.Location = new System.Drawing.Point(447, 6);
-            this.button2.Name = "button2";
-            this.button2.Size = new System.Drawing.Size(109, 23);
-            this.button2.TabIndex = 2;
-            this.button2.Text = "取消(&C)";
-            this.button2.UseVisualStyleBackColor = true;
+            this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.btnCancel.Location = new System.Drawing.Point(447, 6);
+            this.btnCancel.Name = "btnCancel";
+            this.btnCancel.Size = new System.Drawing.Size(109, 23);
+            this.btnCancel.TabIndex = 2;
+            this.btnCancel.Text = "取消(&C)";
+            this.btnCancel.UseVisualStyleBackColor = true;
             // 
-            // button1
+            // btnConnect
             // 
-            this.button1.Location = new System.Drawing.Point(134, 6);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(109, 23);
-            this.button1.TabIndex = 1;
-            this.button1.Text = "连接(&O)";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.btnConnect.Location = new System.Drawing.Point(134, 6);
+            this.btnConnect.Name = "btnConnect";
+            this.btnConnect.Size = new System.Drawing.Size(109, 23);
+            this.btnConnect.TabIndex = 1;
+            this.btnConnect.Text = "连接(&O)";
+            this.btnConnect.UseVisualStyleBackColor = true;
+            this.btnConnect.Click += new System.EventHandler(this.btnConnect_Click);
             // 
             // FrmCameraList
             // 
@@ -117,11 +117,11 @@ namespace SmartCamera
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(708, 188);
             this.Controls.Add(this.CamerasGridView);
-            this.Controls.Add(this.panel1);
+            this.Controls.Add(this.pnlButtons);
             this.Name = "FrmCameraList";
             this.Text = "FrmCameraList";
             ((System.ComponentModel.ISupportInitialize)(this.CamerasGridView)).EndInit();
-            this.panel1.ResumeLayout(false);
+            this.pnlButtons.ResumeLayout(false);
             this.ResumeLayout(false);
 
         }
@@ -129,9 +129,9 @@ namespace SmartCamera
         #endregion
 
         private System.Windows.Forms.DataGridView CamerasGridView;
-        private System.Windows.Forms.Panel panel1;
-        private System.Windows.Forms.Button button2;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Panel pnlButtons;
+        private System.Windows.Forms.Button btnCancel;
+        private System.Windows.Forms.Button btnConnect;
         private System.Windows.Forms.DataGridViewTextBoxColumn name;
         private System.Windows.Forms.DataGridViewTextBoxColumn friendName;
         private System.Windows.Forms.DataGridViewTextBoxColumn vendor;

@@ -85,8 +85,8 @@ namespace SmartCamera
                         }
                         // Still open after close() means held elsewhere; opened and closed means
                         // free; failed to open means unreachable.
-                        CameraGridViewCell list = new CameraGridViewCell(name, camera.getCameraInfo("FriendlyName"), vendor, camera.isOpen ? "占用中" : isOpened ? "未连接" : "无法连接");
-                        _cameralist.Add(list);
+                        CameraGridViewCell cell = new CameraGridViewCell(name, camera.getCameraInfo("FriendlyName"), vendor, camera.isOpen ? "占用中" : isOpened ? "未连接" : "无法连接");
+                        _cameralist.Add(cell);
                     }
                 }
             }
@@ -136,7 +136,7 @@ namespace SmartCamera
         #endregion
 
         #region 事件
-        private void button1_Click(object sender, EventArgs e)
+        private void btnConnect_Click(object sender, EventArgs e)
         {
             if (CamerasGridView.SelectedCells.Count <= 0)
             {
