@@ -390,13 +390,13 @@ namespace SmartCamera
                         // Decimal places shrink as the range grows: maximum 50 gives two places
                         // and step 0.01, 500 gives one place and step 0.1, 5000 gives zero places
                         // and step 1, 10000 or more gives step 10.
-                        int zlNum = 0;
+                        int decimalPlaces = 0;
                         if (nud.Maximum < 100)
-                            zlNum = 2;
+                            decimalPlaces = 2;
                         else if (nud.Maximum < 1000)
-                            zlNum = 1;
-                        nud.Increment = nud.Maximum < 10000 ? (decimal)Math.Pow(10, -1 * zlNum) : 10;
-                        nud.DecimalPlaces = zlNum;
+                            decimalPlaces = 1;
+                        nud.Increment = nud.Maximum < 10000 ? (decimal)Math.Pow(10, -1 * decimalPlaces) : 10;
+                        nud.DecimalPlaces = decimalPlaces;
                     }
                     else
                     {

@@ -281,12 +281,12 @@ namespace SmartCamera
                 // arrives, if at all, through ImageGrabbed.
                 if (timeOut != 0)
                 {
-                    IGrabbedRawData ceshi = null;
+                    IGrabbedRawData rawData = null;
                     camera.ParameterCollection[ParametrizeNameSet.AcquisitionMode].SetValue(AcquisitionModeEnum.Continuous);
                     // Starts a grab of one frame, then waits up to timeOut milliseconds, e.g. 1000
                     // by default.
                     camera.StreamGrabber.Start(1, GrabStrategyEnum.LatestImages, GrabLoop.ProvidedByStreamGrabber);
-                    if (!camera.WaitForFrameTriggerReady(out ceshi, timeOut))
+                    if (!camera.WaitForFrameTriggerReady(out rawData, timeOut))
                     {
                         // On timeout null is returned and the one-frame grab is not stopped here.
                         return null;
@@ -294,7 +294,7 @@ namespace SmartCamera
                     camera.StreamGrabber.Stop();
                     // The frame is stored in _bitmap as well as returned, so bitmap shows the last
                     // single frame.
-                    _bitmap = ceshi.ToBitmap(true);
+                    _bitmap = rawData.ToBitmap(true);
                     return bitmap;
 
                 }
@@ -323,12 +323,12 @@ namespace SmartCamera
         /// </summary>
         private string parameters(string name)
         {
-            PropertyInfo[] PropertyNames = typeof(ThridLibray.ParametrizeNameSet).GetProperties();
-            for(int i = 0; i < PropertyNames.Length; i++)
+            PropertyInfo[] properties = typeof(ThridLibray.ParametrizeNameSet).GetProperties();
+            for(int i = 0; i < properties.Length; i++)
             {
-                if (PropertyNames[i].Name.Equals(name))
+                if (properties[i].Name.Equals(name))
                 {
-                    return PropertyNames[i].GetValue(null, null).ToString();
+                    return properties[i].GetValue(null, null).ToString();
                 }
             }
             return null;
@@ -412,16 +412,16 @@ namespace SmartCamera
             if (camera == null) { return null; }
             try
             {
-                PropertyInfo[] Properties = typeof(IDeviceInfo).GetProperties();
-                foreach (PropertyInfo i in Properties)
+                PropertyInfo[] properties = typeof(IDeviceInfo).GetProperties();
+                foreach (PropertyInfo property in properties)
                 {
                     // Matching is by substring, so the first IDeviceInfo property whose name
                     // contains the text wins; e.g. "Name" may match any of several.
-                    if (i.Name.Contains(name))
+                    if (property.Name.Contains(name))
                     {
                         // The cast throws for a non-string property, which surfaces as
                         // SmartCameraException.
-                        return (string)i.GetValue(camera.DeviceInfo, null);
+                        return (string)property.GetValue(camera.DeviceInfo, null);
                     }
                 }
                 return null;

@@ -284,19 +284,19 @@ namespace SmartCamera
         {
             MVSDK.CameraSdkStatus status;
             bool success = false;
-            IntPtr m_ConvertDataBuffer = IntPtr.Zero;
+            IntPtr convertDataBuffer = IntPtr.Zero;
             try
             {
                 // Sized for the largest sensor at three bytes per pixel plus 1024 spare bytes,
                 // e.g. 1280 x 1024 gives 3,933,184 bytes.
-                m_ConvertDataBuffer = Marshal.AllocHGlobal(cameraCapb.sResolutionRange.iWidthMax * cameraCapb.sResolutionRange.iHeightMax * 3 + 1024);
-                status = MVSDK.MvApi.CameraImageProcess(camera, buffer, m_ConvertDataBuffer, ref frameHead); //ConvertDataBuffer：The data pointer after processing
+                convertDataBuffer = Marshal.AllocHGlobal(cameraCapb.sResolutionRange.iWidthMax * cameraCapb.sResolutionRange.iHeightMax * 3 + 1024);
+                status = MVSDK.MvApi.CameraImageProcess(camera, buffer, convertDataBuffer, ref frameHead); //ConvertDataBuffer：The data pointer after processing
 
                 if (status == MVSDK.CameraSdkStatus.CAMERA_STATUS_SUCCESS)
                 {
                     // The Bitmap copy detaches the image from the unmanaged buffer, which is freed
                     // in finally.
-                    using (System.Drawing.Image img = MVSDK.MvApi.CSharpImageFromFrame(m_ConvertDataBuffer, ref frameHead))
+                    using (System.Drawing.Image img = MVSDK.MvApi.CSharpImageFromFrame(convertDataBuffer, ref frameHead))
                     {
                         _bitmap = new Bitmap(img);
                         success = true;
@@ -309,7 +309,7 @@ namespace SmartCamera
             }
             finally
             {
-                Marshal.FreeHGlobal(m_ConvertDataBuffer);
+                Marshal.FreeHGlobal(convertDataBuffer);
                 GC.Collect();
             }
 
@@ -477,12 +477,12 @@ namespace SmartCamera
         }
 
         /// <summary>
-        /// A first status argument of 0 is treated as a lost connection; both flags are cleared
+        /// A msg of 0 is treated as a lost connection; both flags are cleared
         /// before handlers run, and null is passed as event args.
         /// </summary>
-        void connectCallbackFunc(int _camera, uint i1, uint i2, IntPtr t)
+        void connectCallbackFunc(int _camera, uint msg, uint param, IntPtr context)
         {
-            if(i1 == 0)
+            if(msg == 0)
             {
                 _isGrabbing = false;
                 _isOpen = false;
