@@ -212,7 +212,7 @@ namespace SmartCamera
             try
             {
                 //连接相机，设置超时为2s
-                if (!camera.Open(2000, TimeoutHandling.Return)) return false; ;
+                if (!camera.Open(2000, TimeoutHandling.Return)) return false;
 
                 //初始化相机
                 camera.ConnectionLost -= ConnectionLost;
@@ -577,9 +577,7 @@ namespace SmartCamera
             if (camera == null) return false;
             try
             {
-                IParameter para = null;
-
-                para = camera.Parameters[name];
+                IParameter para = camera.Parameters[name];
 
                 if (para == null)
                     para = camera.Parameters[parameters(name)];
@@ -632,9 +630,7 @@ namespace SmartCamera
             if (name == "") return null;
             if (camera == null) return null;
             try { 
-                IParameter para = null;
-
-                para = camera.Parameters[name];
+                IParameter para = camera.Parameters[name];
 
                 if (para == null)
                     para = camera.Parameters[parameters(name)];

@@ -183,8 +183,7 @@ namespace SmartCamera
 
         public bool SetValue(string value)
         {
-            bool b = para.TrySetValue(value);
-            return b;
+            return para.TrySetValue(value);
         }
 
         public string GetValue()

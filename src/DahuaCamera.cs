@@ -444,9 +444,8 @@ namespace SmartCamera
             try
             {
 
-                Bitmap bitmap = rawData.ToBitmap(false);
                 // Each frame replaces _bitmap; the previous Bitmap is not disposed here.
-                _bitmap = bitmap;
+                _bitmap = rawData.ToBitmap(false);
                 EventHandler handler = onImageGrabbed;
                 if (_bitmap != null && handler != null)
                 {

@@ -257,9 +257,8 @@ namespace SmartCamera
                 MVSDK.tSdkFrameHead pFrameHead;
                 IntPtr pBuffer;
 
-                // timeOut goes through its decimal text, so a negative value makes uint.Parse
-                // throw.
-                status = MVSDK.MvApi.CameraGetImageBuffer(camera, out pFrameHead, out pBuffer, uint.Parse(timeOut.ToString()));
+                // A negative timeOut makes Convert.ToUInt32 throw.
+                status = MVSDK.MvApi.CameraGetImageBuffer(camera, out pFrameHead, out pBuffer, Convert.ToUInt32(timeOut));
                 if (status == MVSDK.CameraSdkStatus.CAMERA_STATUS_SUCCESS)
                 {
                     // The SDK buffer is released whether or not conversion succeeds.
@@ -337,7 +336,7 @@ namespace SmartCamera
             // and the one of the previous call is disposed with its page.
             settingform?.Dispose();
             settingform = new FrmCameraSetting();
-            status = MVSDK.MvApi.CameraCreateSettingPage(camera, settingform.Handle, cameraInfo.acFriendlyName, null, (IntPtr)0, 0);
+            status = MVSDK.MvApi.CameraCreateSettingPage(camera, settingform.Handle, cameraInfo.acFriendlyName, null, IntPtr.Zero, 0);
             if (status == MVSDK.CameraSdkStatus.CAMERA_STATUS_SUCCESS)
             {
                 MVSDK.MvApi.CameraShowSettingPage(camera, 1);
